@@ -87,10 +87,9 @@ namespace UCODE_I2C_Ccommands
                 I2Caddress,
                 memoryAddress);
 
-            // The second argument equals readLength, and the returned I2CData carries both the
-            // acknowledge status and the bytes read.
+            // The returned I2CData carries both the acknowledge status and the bytes read.
             deviceData = ucode.performTransactionAndGetData(cmdWithParam.ToArray(),
-                2);
+                readLength);
             return deviceData;
         }
 
