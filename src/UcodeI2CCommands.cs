@@ -69,7 +69,6 @@ namespace UCODE_I2C_Ccommands
                 throw new ArgumentException("memoryAddress must contain 2 Bytes");
             
             List<byte> cmdWithParam;
-            I2CData deviceData;
 
             // Only the two memory-address bytes go onto the bus before the read, and one two-byte
             // word is requested back.
@@ -88,9 +87,8 @@ namespace UCODE_I2C_Ccommands
                 memoryAddress);
 
             // The returned I2CData carries both the acknowledge status and the bytes read.
-            deviceData = ucode.performTransactionAndGetData(cmdWithParam.ToArray(),
+            return ucode.performTransactionAndGetData(cmdWithParam.ToArray(),
                 readLength);
-            return deviceData;
         }
 
         /// <summary>
@@ -110,7 +108,6 @@ namespace UCODE_I2C_Ccommands
                 throw new ArgumentException("data must contain 2 Bytes");
 
             List<byte> cmdWithParam;
-            I2CData deviceData;
 
             // A write length of 4 counts the two address bytes plus the two data bytes; nothing is
             // read back, so performTransaction is used instead of the data-returning call.
@@ -129,8 +126,7 @@ namespace UCODE_I2C_Ccommands
             // Appends the data after the address bytes and rewrites the size byte; the returned
             // list is the same list object that was passed in.
             cmdWithParam = addBytesToWriteToCommand(data, cmdWithParam);
-            deviceData = ucode.performTransaction(cmdWithParam.ToArray());
-            return deviceData;
+            return ucode.performTransaction(cmdWithParam.ToArray());
         }
 
         /// <summary>
