@@ -143,7 +143,6 @@ namespace UCODE_I2C_Ccommands
         public void setBusSpeed(int value)
         {
             ucode.setBusSpeed(value);
-                return;
         }
         /// <summary>
         /// Re-initialises the controller port at the given speed in kHz.
@@ -151,7 +150,6 @@ namespace UCODE_I2C_Ccommands
         public void reinitPort(int busSpeedKhz)
         {
             ucode.reinitPort(busSpeedKhz);
-            return;
         }
 
         /// <summary>
